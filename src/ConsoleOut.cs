@@ -13,8 +13,8 @@ namespace TorvaNo
         public static void Attach()
         {
             // -1 attaches to the parent's console; when there is none, as from Explorer, a new
-            // console is opened.
-            if (!AttachConsole(-1)) AllocConsole();
+            // console is opened. Where kernel32 is missing, as under Mono, stdout is used as it is.
+            try { if (!AttachConsole(-1)) AllocConsole(); } catch { }
         }
 
         public static void Line(string text)
