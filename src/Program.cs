@@ -67,9 +67,9 @@ namespace TorvaNo
                 bool quiet = a.Has("--quiet");
                 bool auto = a.Has("--auto");
                 var summary = new System.Text.StringBuilder();
-                // Quiet output goes straight to the console; otherwise lines are collected for the
-                // closing message box.
-                Action<string> log = quiet ? (Action<string>)ConsoleOut.Line : line => summary.AppendLine(line);
+                // Output goes straight to the console; only --auto without --quiet collects the
+                // lines for the closing message box.
+                Action<string> log = quiet || !auto ? (Action<string>)ConsoleOut.Line : line => summary.AppendLine(line);
 
                 // Files cannot be deleted from the folder this exe runs in, so a temp copy is
                 // started, and this process returns without touching anything.
