@@ -7,6 +7,14 @@ namespace TorvaNo
     /// arguments run the setup dialogue or the command-line modes.</summary>
     internal static class Program
     {
+        /// <summary>What an install prints at its end, here and in the setup dialogue.</summary>
+        internal static readonly string[] DoneLines =
+        {
+            "",
+            "Done. Quit the ChatGPT desktop app completely and reopen it, then start a new chat.",
+            "Ask: call workday_auth_status, then workday_login."
+        };
+
         [STAThread]
         private static int Main(string[] args)
         {
@@ -106,9 +114,7 @@ namespace TorvaNo
 
             var installer = new Installer(o, ConsoleOut.Line);
             installer.Run();
-            ConsoleOut.Line("");
-            ConsoleOut.Line("Done. Quit the ChatGPT desktop app completely and reopen it, then start a new chat.");
-            ConsoleOut.Line("Ask: call workday_auth_status, then workday_login.");
+            foreach (string line in DoneLines) ConsoleOut.Line(line);
             return 0;
         }
     }

@@ -94,9 +94,7 @@ namespace TorvaNo
                 if (!o.AcceptTerms)
                     throw new ArgumentException("Read the Licence Agreement, the Terms of use and the Privacy notice, then tick \"I accept\" to confirm that you accept them.");
                 new Installer(o, log).Run();
-                log("");
-                log("Done. Quit the ChatGPT desktop app completely and reopen it, then start a new chat.");
-                log("Ask: call workday_auth_status, then workday_login.");
+                foreach (string line in Program.DoneLines) log(line);
             }
             catch (Exception ex) { log("Error: " + ex.Message); }
         }
