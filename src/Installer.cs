@@ -42,8 +42,7 @@ namespace TorvaNo
             {
                 key.SetValue("DisplayName", "TorvaNo MCP");
                 key.SetValue("InstallLocation", o.InstallDir);
-                key.SetValue("UninstallString", "\"" + o.UninstallerPath + "\" --uninstall --install-dir \"" + o.InstallDir +
-                    "\" --settings-file \"" + o.SettingsFile + "\" --config \"" + o.ConfigFile + "\"");
+                key.SetValue("UninstallString", "\"" + o.UninstallerPath + "\" --uninstall" + Uninstaller.PathArguments(o));
             }
 
             try { Shortcuts.Create(o); log("Created the Start Menu shortcut in " + Shortcuts.Folder); }

@@ -45,10 +45,14 @@ namespace TorvaNo
             if (auto) args.Append(" --auto");
             // Paths are passed explicitly so the copy acts on the same folders even when they were
             // overridden on this command line.
-            args.Append(" --install-dir \"").Append(o.InstallDir).Append('"');
-            args.Append(" --settings-file \"").Append(o.SettingsFile).Append('"');
-            args.Append(" --config \"").Append(o.ConfigFile).Append('"');
+            args.Append(PathArguments(o));
             Process.Start(copy, args.ToString());
+        }
+
+        /// <summary>The three paths as arguments, for the temp copy and the Apps &amp; Features entry.</summary>
+        public static string PathArguments(InstallOptions o)
+        {
+            return " --install-dir \"" + o.InstallDir + "\" --settings-file \"" + o.SettingsFile + "\" --config \"" + o.ConfigFile + "\"";
         }
 
         /// <summary>Windows does not allow deleting an .exe while it runs. A ping gives this copy time to exit first.</summary>
