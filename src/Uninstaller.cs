@@ -83,7 +83,8 @@ namespace TorvaNo
         public static void Run(InstallOptions o, bool deleteProgram, Action<string> log)
         {
             log("Removing the TorvaNo entry from the ChatGPT config...");
-            RemoveConfig(o, log);
+            try { RemoveConfig(o, log); }
+            catch (Exception ex) { log("Could not update " + o.ConfigFile + " (" + ex.Message + ")."); }
 
             log("Deleting the settings file...");
             try

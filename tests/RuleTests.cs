@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace TorvaNo.Tests
@@ -28,6 +29,21 @@ namespace TorvaNo.Tests
         {
             var o = new InstallOptions { ClientId = "abc", ClientSecret = "s3", AuthUrl = "https://wd.example/auth", TokenUrl = tokenUrl, Approval = approval };
             Assert.Equal(message, Assert.Throws<ArgumentException>(() => InputCheck.All(o)).Message);
+        }
+
+        [Fact]
+        public void UninstallGoesOnWhenTheConfigIsLocked()
+        {
+            string home = Exe.NewHome(), log = "";
+            var o = new InstallOptions { InstallDir = Path.Combine(home, "app"), SettingsFile = Path.Combine(home, "torvano.env"), ConfigFile = Path.Combine(home, "config.toml") };
+            Directory.CreateDirectory(o.InstallDir);
+            File.WriteAllText(o.SettingsFile, "WORKDAY_CLIENT_ID=abc");
+            File.WriteAllText(o.ConfigFile, "[mcp_servers.torvano]\ncommand = \"node\"\n");
+            using (new FileStream(o.ConfigFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Uninstaller.Run(o, true, line => log += line + "\n");
+            Assert.Contains("Could not update " + o.ConfigFile, log);
+            Assert.False(File.Exists(o.SettingsFile));
+            Assert.False(Directory.Exists(o.InstallDir));
         }
     }
 }
