@@ -83,14 +83,14 @@ namespace TorvaNo
                 // started, and this process returns without touching anything.
                 if (deleteProgram && Uninstaller.RunningFromInstallDir(o))
                 {
-                    Uninstaller.RelaunchFromTemp(o, quiet, auto);
+                    Uninstaller.RelaunchFromTemp(o, quiet, auto, a.Has("--cli"));
                     return 0; // the copy in %TEMP% carries on
                 }
 
                 Uninstaller.Run(o, deleteProgram, log);
                 if (auto && !quiet)
                     MessageBox.Show(summary.ToString(), "Uninstall finished", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                // --cli runs are not treated as the temp copy and do not schedule a self-delete.
+                // --cli runs, a temp copy started by one included, do not schedule a self-delete.
                 if (!a.Has("--cli")) Uninstaller.ScheduleSelfDelete();
                 return 0;
             }

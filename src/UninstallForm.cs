@@ -42,7 +42,7 @@ namespace TorvaNo
             // copy does the work and shows its own summary.
             if (Uninstaller.RunningFromInstallDir(o))
             {
-                Uninstaller.RelaunchFromTemp(o, false, true);
+                Uninstaller.RelaunchFromTemp(o, false, true, false);
                 Close();
                 return;
             }

@@ -34,7 +34,7 @@ namespace TorvaNo
 
         /// <summary>The program cannot delete the folder it is running from, so it copies itself to
         /// the temp folder and lets the copy do the work.</summary>
-        public static void RelaunchFromTemp(InstallOptions o, bool quiet, bool auto)
+        public static void RelaunchFromTemp(InstallOptions o, bool quiet, bool auto, bool cli)
         {
             // A new GUID per run keeps an older copy that has not yet been deleted from blocking
             // this one.
@@ -43,6 +43,7 @@ namespace TorvaNo
             var args = new StringBuilder("--uninstall");
             if (quiet) args.Append(" --quiet");
             if (auto) args.Append(" --auto");
+            if (cli) args.Append(" --cli");
             // Paths are passed explicitly so the copy acts on the same folders even when they were
             // overridden on this command line.
             args.Append(PathArguments(o));
