@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Windows.Forms;
 
 namespace TorvaNo
@@ -74,7 +75,7 @@ namespace TorvaNo
                 bool deleteProgram = !a.Has("--keep-files");
                 bool quiet = a.Has("--quiet");
                 bool auto = a.Has("--auto");
-                var summary = new System.Text.StringBuilder();
+                var summary = new StringBuilder();
                 // Output goes straight to the console; only --auto without --quiet collects the
                 // lines for the closing message box.
                 Action<string> log = quiet || !auto ? (Action<string>)ConsoleOut.Line : line => summary.AppendLine(line);
@@ -112,8 +113,7 @@ namespace TorvaNo
                 return 0;
             }
 
-            var installer = new Installer(o, ConsoleOut.Line);
-            installer.Run();
+            new Installer(o, ConsoleOut.Line).Run();
             foreach (string line in DoneLines) ConsoleOut.Line(line);
             return 0;
         }
