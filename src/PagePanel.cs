@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -6,9 +7,9 @@ namespace TorvaNo
     /// <summary>A panel that scrolls without showing a horizontal scroll bar.</summary>
     internal sealed class PagePanel : Panel
     {
-        [DllImport("user32.dll")] private static extern bool ShowScrollBar(System.IntPtr hWnd, int bar, bool show);
+        [DllImport("user32.dll")] private static extern bool ShowScrollBar(IntPtr hWnd, int bar, bool show);
 
-        protected override void WndProc(ref System.Windows.Forms.Message m)
+        protected override void WndProc(ref Message m)
         {
             // On every non-client size recalculation the horizontal bar is hidden again, because
             // the panel's auto-scroll would otherwise bring it back.
